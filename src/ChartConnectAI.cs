@@ -1173,6 +1173,13 @@ namespace TestConnectAI
             {
                 Close();
             }
+            else if (e.Key == Key.F8)
+            {
+                // The camera preview: ProcessFrame sends it each frame while showCapture is set.
+                _cameraCaptureWindow = new CameraCapture();
+                _cameraCaptureWindow.Show();
+                showCapture = true;
+            }
         }
     }
 }

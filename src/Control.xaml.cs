@@ -345,7 +345,18 @@ namespace TestConnectAI
 
         private void StartWatch_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-
+            if (sender is ContentControl contentControl && contentControl.Tag is Video video)
+            {
+                // One player at a time: an open one is closed, which clears the field.
+                if (_watchVideoWindow != null)
+                {
+                    _watchVideoWindow.Close();
+                }
+                _watchVideoWindow = new WatchVideoWindow();
+                _watchVideoWindow.Closed += (s, args) => _watchVideoWindow = null;
+                _watchVideoWindow.Show();
+                _watchVideoWindow.getVidoePath(video.FilePath);
+            }
         }
 
         private async void StartVideoSeanse_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)

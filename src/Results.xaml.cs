@@ -7,17 +7,11 @@ using LiveCharts.Wpf;
 using System.Data.SQLite;
 using System.IO;
 using LiveCharts;
-using LiveCharts.Definitions.Points;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Newtonsoft.Json;
 using System.Text;
-using LiveCharts.Configurations;
 using System.Security.Cryptography;
-using LiveCharts.Charts;
-using LiveCharts.Wpf.Charts.Base;
-using LiveCharts.Helpers;
-using LiveCharts.Defaults;
 using System.Data;
 
 
@@ -792,7 +786,7 @@ namespace TestConnectAI
             // Преобразование строки эмоций в нижний регистр для сравнения
             switch (emotion.ToLower())
             {
-                case "angry":
+                case "anger":
                     return System.Windows.Media.Brushes.Red;
                 case "disgust":
                     return System.Windows.Media.Brushes.Green;

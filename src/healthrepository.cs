@@ -15,9 +15,39 @@ namespace TestConnectAI
             _connectionString = $"Data Source={Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "psycho.db")};Version=3;";
         }
 
+        /// <summary>
+        /// The patient's record of that day, with date_at compared as stored; null when there is
+        /// none.
+        /// </summary>
         public HealthRecord GetHealthRecordByDate(int userId, string dateAt)
         {
-            return null;
+            using (var connection = new SQLiteConnection(_connectionString))
+            {
+                connection.Open();
+                string query = "SELECT id, patient_id, date_at, scale_satisfaction, scale_mood, scale_wellbeing, scale_productivity FROM health WHERE patient_id = @userId AND date_at = @dateAt";
+                using (var command = new SQLiteCommand(query, connection))
+                {
+                    command.Parameters.AddWithValue("userId", userId);
+                    command.Parameters.AddWithValue("dateAt", dateAt);
+                    using (var reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                        {
+                            return null;
+                        }
+                        return new HealthRecord
+                        {
+                            Id = reader.GetInt32(0),
+                            UserId = reader.GetInt32(1),
+                            DateAt = reader.GetString(2),
+                            ScaleSatisfaction = reader.GetInt32(3),
+                            ScaleMood = reader.GetInt32(4),
+                            ScaleWellbeing = reader.GetInt32(5),
+                            ScaleProductivity = reader.GetInt32(6)
+                        };
+                    }
+                }
+            }
         }
 
         /// <summary>
