@@ -10,24 +10,22 @@ namespace Emgu.CV
 {
     public class Mat : IDisposable
     {
-        // Allocated pinned, so DataPointer stays valid until Dispose.
-        private byte[] _pixels;
-
         internal int Rows { get; private set; }
         internal int Cols { get; private set; }
         internal int Channels { get; private set; }
-        internal byte[] Pixels => _pixels;
+        /// <summary>Allocated pinned (NewPixels), so DataPointer stays valid until Dispose.</summary>
+        internal byte[] Pixels { get; private set; }
         internal float[] Floats { get; private set; }
         internal int[] Shape { get; private set; }
 
-        public bool IsEmpty => _pixels == null && Floats == null;
+        public bool IsEmpty => Pixels == null && Floats == null;
         public int Width => Cols;
         public int Height => Rows;
 
         /// <summary>Bytes per row.</summary>
         public int Step => Cols * Channels;
 
-        public IntPtr DataPointer => _pixels == null ? IntPtr.Zero : Marshal.UnsafeAddrOfPinnedArrayElement(_pixels, 0);
+        public IntPtr DataPointer => Pixels == null ? IntPtr.Zero : Marshal.UnsafeAddrOfPinnedArrayElement(Pixels, 0);
 
         internal static byte[] NewPixels(int length) => GC.AllocateArray<byte>(length, pinned: true);
 
@@ -36,14 +34,14 @@ namespace Emgu.CV
             Rows = rows;
             Cols = cols;
             Channels = channels;
-            _pixels = pixels;
+            Pixels = pixels;
             Floats = null;
             Shape = null;
         }
 
         internal void SetFloats(float[] values, int[] shape)
         {
-            _pixels = null;
+            Pixels = null;
             Floats = values;
             Shape = shape;
         }
@@ -55,7 +53,7 @@ namespace Emgu.CV
 
         public void Dispose()
         {
-            _pixels = null;
+            Pixels = null;
             Floats = null;
         }
     }
