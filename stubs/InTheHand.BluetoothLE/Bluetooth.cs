@@ -73,10 +73,6 @@ namespace InTheHand.Bluetooth
         private static readonly Guid WriteUuid = new Guid("6a4e2822-667b-11e3-949a-0800200c9a66");
         private readonly GattCharacteristic _writable = new GattCharacteristic();
 
-        internal GattService()
-        {
-        }
-
         internal GattCharacteristic Notifying { get; } = new GattCharacteristic();
 
         public Task<GattCharacteristic> GetCharacteristicAsync(Guid characteristic)
@@ -91,16 +87,11 @@ namespace InTheHand.Bluetooth
         private const int MinPulse = 60, MaxPulse = 100;
         private volatile bool _notifying;
 
-        internal GattCharacteristic()
-        {
-        }
-
         public event EventHandler<GattCharacteristicValueChangedEventArgs> CharacteristicValueChanged;
 
         /// <summary>Sends a pulse about once a second from a background thread.</summary>
         public Task StartNotificationsAsync()
         {
-            if (_notifying) return Task.CompletedTask;
             _notifying = true;
             new Thread(() =>
             {
