@@ -20,6 +20,8 @@ namespace TestConnectAI
         {
             InitializeComponent();
             test();
+            // Closing the window stops the ticks and lets the camera go.
+            Closed += (s, e) => { _timer?.Stop(); _capture?.Dispose(); };
         }
         private void test()
         {
@@ -35,8 +37,7 @@ namespace TestConnectAI
 
         private bool StartCamera(int idCam)
         {
-            // Each attempt replaces _capture, so the object from a failed index is no longer
-            // referenced.
+            // Each attempt replaces _capture; the object from a failed index is released first.
             _capture = new VideoCapture(idCam);
             try
             {
@@ -52,6 +53,7 @@ namespace TestConnectAI
                 else
                 {
                     MessageBox.Show("Не удалось открыть камеру. Num:" + idCam);
+                    _capture.Dispose();
                     return false;
                 }
             }

@@ -27,6 +27,11 @@ namespace TestConnectAI
         private int iterationCount;
         private readonly string[] emotionTable = { "neutral", "happiness", "surprise", "sadness", "anger", "disgust", "fear", "contempt" };
         private Emgu.CV.Dnn.Net _net;
+        /// <summary>
+        /// Held while a frame uses _capture or _net, and while StopCapture and ReleaseNet release
+        /// them.
+        /// </summary>
+        private readonly object frameLock = new object();
 
         private string mostFrequentEmotionAt50 = string.Empty;
         string lastEmotion = string.Empty;
@@ -158,6 +163,7 @@ namespace TestConnectAI
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n" + ex.StackTrace);
+                throw;
             }
         }
 
@@ -382,12 +388,18 @@ namespace TestConnectAI
         /// </summary>
         private void ProcessFrame(object sender, EventArgs e)
         {
-            // A new Mat is created for each grabbed frame. Errors are shown in a message box and
-            // the capture keeps running.
+            // A new Mat is created for each grabbed frame and released when the frame is done.
+            // Errors are shown in a message box and the capture keeps running.
             try
             {
-                Emgu.CV.Mat frame = new Emgu.CV.Mat();
-                _capture.Retrieve(frame);
+                using Emgu.CV.Mat frame = new Emgu.CV.Mat();
+                // A frame that comes after StopCapture or ReleaseNet has nothing to work with and
+                // is dropped.
+                lock (frameLock)
+                {
+                    if (_capture == null) return;
+                    _capture.Retrieve(frame);
+                }
 
                 if (frame != null && !frame.IsEmpty)
                 {
@@ -402,8 +414,13 @@ namespace TestConnectAI
                         });
                     }
                     else showCapture = false;
-                    Emgu.CV.Mat preprocessedImage = PreprocessImage(frame);
-                    float[] scores = RunModel(preprocessedImage);
+                    using Emgu.CV.Mat preprocessedImage = PreprocessImage(frame);
+                    float[] scores;
+                    lock (frameLock)
+                    {
+                        if (_net == null) return;
+                        scores = RunModel(preprocessedImage);
+                    }
                     string emotion = Postprocess(scores);
                 }
             }
@@ -451,7 +468,7 @@ namespace TestConnectAI
                 _net.SetInput(preprocessedImage);
 
                 // Получаем выходные данные модели
-                Emgu.CV.Mat output = _net.Forward();
+                using Emgu.CV.Mat output = _net.Forward();
 
                 // Конвертируем выходные данные в массив значений
                 float[] scores = new float[8];
@@ -536,13 +553,12 @@ namespace TestConnectAI
                             {
                                 case "fear":
                                     // Heart-rate gates only apply while a watch is paired. bpmAvg
-                                    // is the mean of readings taken before the test started, and
-                                    // bpmMid is the running sum of those readings, not their mean.
+                                    // is the mean of readings taken before the test started.
                                     // Fear counts only if the pulse is at least 7% above the
                                     // baseline and jumped since the previous reading by more than
-                                    // 10% of that sum. With a baseline of 70, bpm must be at least
-                                    // 74.9.
-                                    if (bpm >= bpmAvg*1.07 && Math.Abs(bpm-bpmLast) > bpmMid*0.1)
+                                    // 10% of that baseline. With a baseline of 70, bpm must be at
+                                    // least 74.9 and the jump more than 7.
+                                    if (bpm >= bpmAvg*1.07 && Math.Abs(bpm-bpmLast) > bpmAvg*0.1)
                                     {
                                         // Counts store whole percents (0.456 becomes 45), while
                                         // emotionSave adds the raw probability.
@@ -552,9 +568,8 @@ namespace TestConnectAI
                                     break;
                                 case "anger":
                                     // Anger counts only if bpm is between the baseline and 1.3
-                                    // times it, and the last jump exceeds 6% of the summed
-                                    // readings.
-                                    if (bpm >= bpmAvg && bpm <= bpmAvg*1.3 && Math.Abs(bpm - bpmLast) > bpmMid * 0.06)
+                                    // times it, and the last jump exceeds 6% of the baseline.
+                                    if (bpm >= bpmAvg && bpm <= bpmAvg*1.3 && Math.Abs(bpm - bpmLast) > bpmAvg * 0.06)
                                     {
                                         emotionCounts[emotionName] = (int)(probabilities[i] * 100);
                                         emotionSave[emotionName] += probabilities[i];
@@ -581,7 +596,7 @@ namespace TestConnectAI
                                 case "neutral":
                                     // Neutral needs bpm at or below the baseline and a small jump.
                                     // This is the inverse of the fear jump test.
-                                    if (bpm <= bpmAvg && Math.Abs(bpm - bpmLast) < bpmMid * 0.1)
+                                    if (bpm <= bpmAvg && Math.Abs(bpm - bpmLast) < bpmAvg * 0.1)
                                     {
                                         emotionCounts[emotionName] = (int)(probabilities[i] * 100);
                                         emotionSave[emotionName] += probabilities[i];
@@ -620,9 +635,9 @@ namespace TestConnectAI
                 if((emotionCounts[emotionTable[0]] < 65) && (device == null))
                 {
                     emotionCounts[emotionTable[0]] = 0;
-                    // The accumulated neutral total is lowered by 1 on every such frame, so it can
-                    // end up below zero.
-                    emotionSave[emotionTable[0]] -= 1;
+                    // The neutral share added to the accumulated total on this frame is taken back
+                    // out of it as well.
+                    emotionSave[emotionTable[0]] -= probabilities[0] > threshold ? probabilities[0] : 0;
 
                     int userCounterWithoutNeutral = emotionCounts.Where(kv => kv.Key != "neutral").Sum(kv => kv.Value);
 
@@ -664,14 +679,17 @@ namespace TestConnectAI
         {
             try
             {
-                if (_capture != null)
+                lock (frameLock)
                 {
-                    // Unsubscribing before Stop prevents another ProcessFrame call against a
-                    // disposed capture.
-                    _capture.ImageGrabbed -= ProcessFrame;
-                    _capture.Stop();
-                    _capture.Dispose();
-                    _capture = null;
+                    if (_capture != null)
+                    {
+                        // Unsubscribing before Stop prevents another ProcessFrame call against a
+                        // disposed capture.
+                        _capture.ImageGrabbed -= ProcessFrame;
+                        _capture.Stop();
+                        _capture.Dispose();
+                        _capture = null;
+                    }
                 }
                 if (_cameraCaptureWindow != null)
                     _cameraCaptureWindow.Close();
@@ -690,10 +708,13 @@ namespace TestConnectAI
             try
             {
                 // Safe to call more than once, because the field is nulled after disposal.
-                if (_net != null)
+                lock (frameLock)
                 {
-                    _net.Dispose();
-                    _net = null;
+                    if (_net != null)
+                    {
+                        _net.Dispose();
+                        _net = null;
+                    }
                 }
             }
             catch (Exception ex)
@@ -1148,6 +1169,8 @@ namespace TestConnectAI
                 // Close. Both methods tolerate already-released state.
                 StopCapture();
                 ReleaseNet();
+                // A watch still paired is let go with the window.
+                gatt?.Disconnect();
                 if (mediaElement != null)
                 {
                     mediaElement.Stop();

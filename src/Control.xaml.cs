@@ -632,6 +632,8 @@ namespace TestConnectAI
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
+                            // The file was not saved, so it leaves the list again.
+                            Videos.RemoveAt(Videos.Count - 1);
                         }
 
                     }
@@ -691,7 +693,8 @@ namespace TestConnectAI
                             Type = selectedType
                         });
 
-                        // Insert failures are shown but do not stop the remaining files.
+                        // Insert failures are shown and take the file out of the list again, but do
+                        // not stop the remaining files.
                         try
                         {
                             string connectionString = $"Data Source={Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "psycho.db")};Version=3;";
@@ -717,6 +720,7 @@ namespace TestConnectAI
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
+                            Musics.RemoveAt(Musics.Count - 1);
                         }
                     }
                 }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -8,14 +9,18 @@ namespace TestConnectAI
     {
         /// <summary>
         /// Same object the caller passed; Name, Description and ImageSource edits reach it directly
-        /// through binding.
+        /// through binding, and closing without Save puts them back.
         /// </summary>
         public Video Video { get; private set; }
+        private readonly string _name, _description, _imageSource;
 
         public EditVideoWindow(Video video)
         {
             InitializeComponent();
             Video = video;
+            _name = video.Name;
+            _description = video.Description;
+            _imageSource = video.ImageSource;
             DataContext = Video;
 
             // This dialog offers only two types, fewer than the audio editor, so a stored type
@@ -52,6 +57,17 @@ namespace TestConnectAI
             {
                 Video.ImageSource = openFileDialog.FileName;
             }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            if (DialogResult != true)
+            {
+                Video.Name = _name;
+                Video.Description = _description;
+                Video.ImageSource = _imageSource;
+            }
+            base.OnClosed(e);
         }
     }
 }

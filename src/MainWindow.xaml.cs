@@ -113,6 +113,11 @@ namespace TestConnectAI
                 userPass.Background = Brushes.White;
             }
 
+            if (login.Length < 3 || pass.Length < 3)
+            {
+                return;
+            }
+
             try
             {
                 // Пути к файлу базы данных
@@ -416,7 +421,7 @@ namespace TestConnectAI
                 {
                     connection.Open();
 
-                    string query = $"SELECT id, first_name, email, access FROM \"users\" WHERE login = 'admin' AND password = 'admin'";
+                    string query = $"SELECT id, first_name, email, access FROM \"users\" WHERE login = 'admin'";
 
                     using (var command = new SQLiteCommand(query, connection))
                     {

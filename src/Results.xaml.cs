@@ -285,15 +285,14 @@ namespace TestConnectAI
             // Обновление данных на diagrame
             try
             {   
-                // Integer division happens before multiplying, so the strongest emotion is cut to
-                // whole tens. A value of 57 with health 8 gives 57 / 10 = 5, then 5 × 8 = 40. Any
-                // strongest value under 10 gives 0 for every line.
+                // Multiplying comes before the integer division, so only the result is cut to a
+                // whole number. A value of 57 with health 8 gives 57 × 8 = 456, then 456 / 10 = 45.
                 var adjustedHealthValues = new int[] 
                 {
-                    mainEmotionEntry.Value / 10 * healthValues["Настроение"],
-                    mainEmotionEntry.Value / 10 * healthValues["Самочувствие"],
-                    mainEmotionEntry.Value / 10 * healthValues["Работоспособность"],
-                    mainEmotionEntry.Value / 10 * healthValues["Удовлетворенность здоровьем"]
+                    mainEmotionEntry.Value * healthValues["Настроение"] / 10,
+                    mainEmotionEntry.Value * healthValues["Самочувствие"] / 10,
+                    mainEmotionEntry.Value * healthValues["Работоспособность"] / 10,
+                    mainEmotionEntry.Value * healthValues["Удовлетворенность здоровьем"] / 10
                 };
 
                 // The whole series collection is replaced on each call. All seven emotion keys and

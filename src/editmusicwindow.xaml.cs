@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -9,14 +10,18 @@ namespace TestConnectAI
         /// <summary>
         /// The same instance the caller passed in; the XAML binds Name and Description to it
         /// two-way, so those edits land on the caller's object as they are typed, before Save or
-        /// Cancel.
+        /// Cancel. Closing without Save puts them and the icon back.
         /// </summary>
         public Music Music { get; private set; }
+        private readonly string _name, _description, _imageSource;
 
         public EditMusicWindow(Music music)
         {
             InitializeComponent();
             Music = music;
+            _name = music.Name;
+            _description = music.Description;
+            _imageSource = music.ImageSource;
             DataContext = Music;
 
             // Entries are plain ComboBoxItems with text content, so the selection is read and
@@ -57,10 +62,21 @@ namespace TestConnectAI
             // closed dialog keeps the old icon.
             if (openFileDialog.ShowDialog() == true)
             {
-                // Stores the chosen file path; the bound Image shows it at once, and Cancel does
-                // not revert it.
+                // Stores the chosen file path; the bound Image shows it at once, and Cancel
+                // reverts it.
                 Music.ImageSource = openFileDialog.FileName;
             }
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            if (DialogResult != true)
+            {
+                Music.Name = _name;
+                Music.Description = _description;
+                Music.ImageSource = _imageSource;
+            }
+            base.OnClosed(e);
         }
     }
 }
