@@ -38,7 +38,7 @@ namespace TestConnectAI
         private void OnMenuStartClick(object sender, RoutedEventArgs e)
         {
             Control controlWindow = new Control();
-            controlWindow.ActiveateMenu(true);
+            controlWindow.ActivateMenu(true);
             controlWindow.Show();
             this.Close();
         }

@@ -19,31 +19,31 @@ namespace TestConnectAI
         public CamTest()
         {
             InitializeComponent();
-            test();
+            OpenFirstCamera();
             // Closing the window stops the ticks and lets the camera go.
             Closed += (s, e) => { _timer?.Stop(); _capture?.Dispose(); };
         }
-        private void test()
+        private void OpenFirstCamera()
         {
-            int idCame = 0;
+            int cameraIndex = 0;
             // Tries camera indexes from 0 upward and stops at the first that opens; the loop
             // condition allows six attempts, indexes 0 to 5.
-            while (!StartCamera(idCame) && idCame < 5)
+            while (!StartCamera(cameraIndex) && cameraIndex < 5)
             {
-                idCame++;
+                cameraIndex++;
             }
         }
 
 
-        private bool StartCamera(int idCam)
+        private bool StartCamera(int cameraIndex)
         {
             // Each attempt replaces _capture; the object from a failed index is released first.
-            _capture = new VideoCapture(idCam);
+            _capture = new VideoCapture(cameraIndex);
             try
             {
                 if (_capture.IsOpened)
                 {
-                    MessageBox.Show("Камера успешно инициализирована. Num:" + idCam);
+                    MessageBox.Show("Камера успешно инициализирована. Num:" + cameraIndex);
                     _timer = new DispatcherTimer();
                     // A 30 ms tick polls roughly 33 frames per second on the UI thread.
                     _timer.Interval = TimeSpan.FromMilliseconds(30);
@@ -52,14 +52,14 @@ namespace TestConnectAI
                 }
                 else
                 {
-                    MessageBox.Show("Не удалось открыть камеру. Num:" + idCam);
+                    MessageBox.Show("Не удалось открыть камеру. Num:" + cameraIndex);
                     _capture.Dispose();
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Ошибка при инициализации камеры: " + ex.Message + " \n Num:" + idCam);
+                MessageBox.Show("Ошибка при инициализации камеры: " + ex.Message + " \n Num:" + cameraIndex);
                 return false;
             }
             return true;

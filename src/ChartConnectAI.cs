@@ -67,7 +67,7 @@ namespace TestConnectAI
             };
         private int bpm = 0;
         private int bpmLast = 0;
-        private double bpmMid = 0;
+        private double bpmSum = 0;
         private double bpmAvg = 0;
         private int bpmCounter = 0;
         private bool bpmAvgStop = false;
@@ -152,8 +152,8 @@ namespace TestConnectAI
         {
             try
             {
-                var model_path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "emotion13.onnx");
-                _net = Emgu.CV.Dnn.DnnInvoke.ReadNetFromONNX(model_path);
+                var modelPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "emotion13.onnx");
+                _net = Emgu.CV.Dnn.DnnInvoke.ReadNetFromONNX(modelPath);
                 // An empty network is turned into an exception so the same message box reports it.
                 if (_net.Empty)
                 {
@@ -183,10 +183,10 @@ namespace TestConnectAI
         /// </summary>
         private void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {
-            getVideoPath();
+            PlayMedia();
         }
 
-        private void getVideoPath()
+        private void PlayMedia()
         {
             try
             {
@@ -774,8 +774,8 @@ namespace TestConnectAI
                 string scaleJson = SerializeEmotionSave(health);
                 string currentDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                string exePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "psycho.db");
-                string connectionString = $"Data Source={exePath};Version=3;";
+                string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "psycho.db");
+                string connectionString = $"Data Source={dbPath};Version=3;";
 
                 // Values are bound as parameters rather than spliced into the SQL text.
                 string query = "INSERT INTO result (seanse, emotions, health, main_emotion, patient_id, created_at) VALUES (@seanse, @emotions, @health, @main_emotion, @patient_id, @created_at)";
@@ -866,7 +866,7 @@ namespace TestConnectAI
                     // frames that call RunModel.
                     LoadNetwork();
                     StartCapture();
-                    getVideoPath();
+                    PlayMedia();
                     SampleCheckBox.Visibility = Visibility.Hidden;
                     SampleTextBox.Visibility = Visibility.Hidden;
                     PlaceholderTextBlock.Visibility = Visibility.Hidden;
@@ -1024,12 +1024,12 @@ namespace TestConnectAI
             
             else if (ResultButton.Content.ToString() == "Подключить Bluetooth")
             {
-                connectClock();
+                ConnectWatch();
                 ResultButton.IsEnabled = false;
             }
         }
 
-        private async void connectClock()
+        private async void ConnectWatch()
         {
             try
             {
@@ -1097,9 +1097,9 @@ namespace TestConnectAI
                     // on start and never cleared in this class.
                     if(!bpmAvgStop)
                     {
-                        bpmMid += e.Value[2];
+                        bpmSum += e.Value[2];
                         bpmCounter++;
-                        bpmAvg=bpmMid/bpmCounter;
+                        bpmAvg=bpmSum/bpmCounter;
 
                     }
                     BpmLabel.Content = e.Value[2].ToString();

@@ -142,7 +142,7 @@ namespace TestConnectAI
         /// Hides the session and profile tabs and switches to the third tab, which in the markup is
         /// the video editing tab. The argument is not read.
         /// </summary>
-        public void ActiveateMenu(bool hideS)
+        public void ActivateMenu(bool hideS)
         {
             TabSeanse.Visibility = Visibility.Hidden;
             TabProfile.Visibility = Visibility.Hidden;
@@ -355,7 +355,7 @@ namespace TestConnectAI
                 _watchVideoWindow = new WatchVideoWindow();
                 _watchVideoWindow.Closed += (s, args) => _watchVideoWindow = null;
                 _watchVideoWindow.Show();
-                _watchVideoWindow.getVidoePath(video.FilePath);
+                _watchVideoWindow.PlayVideo(video.FilePath);
             }
         }
 
@@ -589,9 +589,9 @@ namespace TestConnectAI
                 foreach (var filePath in openFileDialog.FileNames)
                 {
                     var fileInfo = new FileInfo(filePath);
-                    bool isVidoe = true;
+                    bool isVideo = true;
 
-                    var typeDialog = new VideoTypeSelectionWindow(isVidoe);
+                    var typeDialog = new VideoTypeSelectionWindow(isVideo);
                     if (typeDialog.ShowDialog() == true)
                     {
                         string selectedType = typeDialog.SelectedVideoType;
@@ -648,8 +648,8 @@ namespace TestConnectAI
                 var editVideoWindow = new EditVideoWindow(SelectedVideo);
                 if (editVideoWindow.ShowDialog() == true)
                 {
-                    var _videoService = new VideoService();
-                    _videoService.UpdateVideo(SelectedVideo);
+                    var videoService = new VideoService();
+                    videoService.UpdateVideo(SelectedVideo);
                     // Raises a change for the whole collection so bindings read it again after the
                     // edit.
                     OnPropertyChanged(nameof(Videos));
@@ -731,11 +731,11 @@ namespace TestConnectAI
         {
             if (SelectedMusic != null)
             {
-                var editVideoWindow = new EditMusicWindow(SelectedMusic);
-                if (editVideoWindow.ShowDialog() == true)
+                var editMusicWindow = new EditMusicWindow(SelectedMusic);
+                if (editMusicWindow.ShowDialog() == true)
                 {
-                    var _musicService = new MusicService();
-                    _musicService.UpdateMusic(SelectedMusic);
+                    var musicService = new MusicService();
+                    musicService.UpdateMusic(SelectedMusic);
                     // Raises a change for the whole audio collection so bindings read it again.
                     OnPropertyChanged(nameof(Musics));
                 }

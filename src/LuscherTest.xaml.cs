@@ -56,8 +56,8 @@ namespace TestConnectAI
         {
             if (sender is Button colorButton)
             {
-                // Brush.ToString gives the "#AARRGGBB" form that GetColorName's switch matches,
-                // e.g. "#FFFF0000" for Red.
+                // Brush.ToString gives the "#AARRGGBB" form that GetColorInterpretation's switch
+                // matches, e.g. "#FFFF0000" for Red.
                 string selectedColor = colorButton.Background.ToString();
                 selectedColors.Add(selectedColor);
                 colorButton.IsEnabled = false;
@@ -75,14 +75,12 @@ namespace TestConnectAI
             StringBuilder result = new StringBuilder("Результаты теста Люшера:\n\n");
             for (int i = 0; i < selectedColors.Count; i++)
             {
-                // Despite the name, this returns the interpretation sentence for the colour at
-                // this rank, not the colour's name.
-                string colorName = GetColorName(selectedColors[i], i);
-                string decodeColor = colorName;
-                result.AppendLine($"{i + 1}. {colorName}");
+                // The interpretation sentence for the colour at this rank.
+                string interpretation = GetColorInterpretation(selectedColors[i], i);
+                result.AppendLine($"{i + 1}. {interpretation}");
                 // Keyed by interpretation text with the rank as value; two identical texts would
                 // throw here.
-                testResult.Add(colorName, i);
+                testResult.Add(interpretation, i);
             }
 
             ResultTextBox.Text = result.ToString();
@@ -99,7 +97,7 @@ namespace TestConnectAI
         /// The switch turns the hex into a Russian colour name, which is the key of both
         /// interpretation tables.
         /// </summary>
-        private string GetColorName(string colorHex, int i)
+        private string GetColorInterpretation(string colorHex, int i)
         {
             switch (colorHex)
             {

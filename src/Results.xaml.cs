@@ -494,9 +494,9 @@ namespace TestConnectAI
                     {
                         while (reader.Read())
                         {
-                            // Column 2 is created_at, not seanse. The session timestamp becomes
-                            // the X-axis label.
-                            string seanse = reader.GetString(2);
+                            // Column 2 is created_at. The session timestamp becomes the X-axis
+                            // label.
+                            string date = reader.GetString(2);
                             // GetString throws InvalidCastException when the emotions column is
                             // NULL or not text.
                             string emotionsJson = reader.GetString(1);
@@ -520,7 +520,7 @@ namespace TestConnectAI
                                 // Russian health keys, so the two do not collide. The double is
                                 // truncated to int, so 42.9 becomes 42.
                                 healthData.Add(emotion, (int)emotions[emotion]);
-                                emotionValues.Add((seanse, healthData));
+                                emotionValues.Add((date, healthData));
                             }
                         }
                     }
@@ -548,14 +548,14 @@ namespace TestConnectAI
                     {
                         while (reader.Read())
                         {
-                            string seanse = reader.GetString(2);
+                            string date = reader.GetString(2);
                             string emotionsJson = reader.GetString(1);
                             // A bad row only shows a message and is skipped, so the remaining
                             // sessions still chart.
                             try
                             {
                                 var emotions = ParseEmotionsManually(emotionsJson);
-                                allEmotionValues.Add((seanse, emotions));
+                                allEmotionValues.Add((date, emotions));
                             }
                             catch (JsonException ex)
                             {
@@ -715,15 +715,15 @@ namespace TestConnectAI
 
 
             // Добавляем линии для состояний
-            string[] emotions = { "Настроение", "Самочувствие", "Работоспособность", "Удовлетворенность здоровьем" };
-            foreach (var emotion in emotions)
+            string[] healthStates = { "Настроение", "Самочувствие", "Работоспособность", "Удовлетворенность здоровьем" };
+            foreach (var state in healthStates)
             {
                 // Health keys come scaled ×10, so the columns read on a 0–100 scale next to the
                 // emotion line.
-                values = new ChartValues<int>(emotionValues.Select(ev => ev.Values.ContainsKey(emotion) ? ev.Values[emotion] : 0));
+                values = new ChartValues<int>(emotionValues.Select(ev => ev.Values.ContainsKey(state) ? ev.Values[state] : 0));
                 var stateSeries = new ColumnSeries
                 {
-                    Title = emotion,
+                    Title = state,
                     Values = values
                 }; // Конец добавления столбиков состояния
 

@@ -28,11 +28,11 @@ namespace TestConnectAI
             GC.Collect();
         }
 
-        public void getVidoePath(string vidoePath)
+        public void PlayVideo(string videoPath)
         {
-            if (!string.IsNullOrEmpty(vidoePath) && System.IO.File.Exists(vidoePath))
+            if (!string.IsNullOrEmpty(videoPath) && System.IO.File.Exists(videoPath))
             {
-                mediaElement.Source = new Uri(vidoePath);  // Установка источника видео
+                mediaElement.Source = new Uri(videoPath);  // Установка источника видео
                 mediaElement.Play();  // Включение видео
             }
             else
