@@ -10,7 +10,7 @@ namespace TestConnectAI
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Null and non-bool values give Collapsed, so the element takes no layout space.
-            if (value is bool && (bool)value)
+            if (value is bool isVisible && isVisible)
                 return Visibility.Visible;
             else
                 return Visibility.Collapsed;
@@ -19,7 +19,7 @@ namespace TestConnectAI
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Hidden and Collapsed both convert back to false.
-            if (value is Visibility && (Visibility)value == Visibility.Visible)
+            if (value is Visibility visibility && visibility == Visibility.Visible)
                 return true;
             else
                 return false;

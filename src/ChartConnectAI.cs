@@ -421,7 +421,7 @@ namespace TestConnectAI
                         if (_net == null) return;
                         scores = RunModel(preprocessedImage);
                     }
-                    string emotion = Postprocess(scores);
+                    Postprocess(scores);
                 }
             }
             catch (Exception ex)
@@ -471,7 +471,7 @@ namespace TestConnectAI
                 using Emgu.CV.Mat output = _net.Forward();
 
                 // Конвертируем выходные данные в массив значений
-                float[] scores = new float[8];
+                float[] scores = new float[emotionTable.Length];
                 output.CopyTo(scores);
 
                 return scores;

@@ -121,13 +121,9 @@ namespace TestConnectAI
             }
             LoadUserProfile();
             Videos = new ObservableCollection<Video>();
-            string appDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string videoFolderPath = Path.Combine(appDirectory, "Video");
             LoadVideosFromDatabase(Videos);
 
             Musics = new ObservableCollection<Music>();
-            appDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string musicFolderPath = Path.Combine(appDirectory, "Music");
             LoadMusicFromDatabase(Musics);
 
             VideoSelectedCommand = new RelayCommand(video => SelectedVideo = (Video)video);

@@ -142,7 +142,7 @@ namespace TestConnectAI
                             {
 
                                 // если данные введены верно, то выдает запись о нем
-                                AuthManagerProfile.SetManagerId(Convert.ToInt32(reader.GetInt32(0)));
+                                AuthManagerProfile.SetManagerId(reader.GetInt32(0));
                                 AuthManagerProfile.SetManagerName(reader.GetString(1));
                                 AuthManagerProfile.SetManagerEmail(reader.GetString(2));
                                 AuthManagerProfile.SetManagerAccess(reader.GetString(3));

@@ -102,34 +102,31 @@ namespace TestConnectAI
         {
             if (ResultsDateComboBox.SelectedItem != null)
             {
-                if (ResultsDateComboBox.SelectedItem != null)
+                // Проверка на выбор элемента списка
+                var selectedEmotion = (ResultsDateComboBox.SelectedItem as ComboBoxItem)?.Content.ToString();
+                if (selectedEmotion == "Всё")
                 {
-                    // Проверка на выбор элемента списка
-                    var selectedEmotion = (ResultsDateComboBox.SelectedItem as ComboBoxItem)?.Content.ToString();
-                    if (selectedEmotion == "Всё")
-                    {
-                        var allEmotionValues = GetAllEmotionsValuesFromDatabase(UserSession.UserId);
-                        UpdateChartAllEmotions(allEmotionValues); // Обновление графика всех эмоций
-                    }
-                    else if (!string.IsNullOrEmpty(selectedEmotion))
-                    {
-                        // The Russian caption is translated to the English key used inside the
-                        // stored emotions JSON. A caption missing from emotionMapping throws
-                        // KeyNotFoundException.
-                        string selectedEmotionKey = emotionMapping[selectedEmotion];
-                        var emotionValues = GetEmotionValuesFromDatabase(selectedEmotionKey, UserSession.UserId);
-                        UpdateChartSingleEmotion(emotionValues, selectedEmotion, selectedEmotionKey); // Обновление графика для одной эмоции
-                    }
-                    else
-                    {
-                        // Dates and the placeholder are added as plain strings, not ComboBoxItem,
-                        // so the "as ComboBoxItem" cast above yields null for them and execution
-                        // lands here. The placeholder string goes through the same path and simply
-                        // matches no row.
-                        string selectedItem = (string)ResultsDateComboBox.SelectedItem;
-                        // Если выбрана дата, отображаем результаты за выбранную дату
-                        LoadResultsByDate(selectedItem);
-                    }
+                    var allEmotionValues = GetAllEmotionsValuesFromDatabase(UserSession.UserId);
+                    UpdateChartAllEmotions(allEmotionValues); // Обновление графика всех эмоций
+                }
+                else if (!string.IsNullOrEmpty(selectedEmotion))
+                {
+                    // The Russian caption is translated to the English key used inside the
+                    // stored emotions JSON. A caption missing from emotionMapping throws
+                    // KeyNotFoundException.
+                    string selectedEmotionKey = emotionMapping[selectedEmotion];
+                    var emotionValues = GetEmotionValuesFromDatabase(selectedEmotionKey, UserSession.UserId);
+                    UpdateChartSingleEmotion(emotionValues, selectedEmotion, selectedEmotionKey); // Обновление графика для одной эмоции
+                }
+                else
+                {
+                    // Dates and the placeholder are added as plain strings, not ComboBoxItem,
+                    // so the "as ComboBoxItem" cast above yields null for them and execution
+                    // lands here. The placeholder string goes through the same path and simply
+                    // matches no row.
+                    string selectedItem = (string)ResultsDateComboBox.SelectedItem;
+                    // Если выбрана дата, отображаем результаты за выбранную дату
+                    LoadResultsByDate(selectedItem);
                 }
             }
         }
@@ -222,8 +219,6 @@ namespace TestConnectAI
 
             // Основная эмоция
             var mainEmotionEntry = emotionValues.Aggregate((x, y) => x.Value > y.Value ? x : y); // Выбор самой сильной эмоции пользователя по значению
-            string strongEmotion = mainEmotionEntry.Key;
-            int maxEmotionValue = mainEmotionEntry.Value;
 
 
             // Обновление диаграммы
